@@ -1,0 +1,31 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using System.Security.Permissions;
+
+namespace csv2excel
+{
+    public class PercentageProgressBar : ProgressBar
+    {
+        private int WM_PAINT = 0x000F;
+
+        [SecurityPermissionAttribute(SecurityAction.Demand, Flags = SecurityPermissionFlag.UnmanagedCode)]
+        protected override void WndProc(ref Message m)
+        {
+            // Text is drawn after the base paint so it appears above the bar.
+            base.WndProc(ref m);
+            if (m.Msg == WM_PAINT)
+            {
+                // Percentage of the current range. Example: Value 50 in 0..200 gives 25%.
+                double dtaValue = (double)(this.Value - this.Minimum) / (double)(this.Maximum - this.Minimum);
+                string text = string.Format("{0}%", (int)(dtaValue * 100));
+                TextFormatFlags flags = TextFormatFlags.HorizontalCenter | TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter;
+
+                using (Graphics g = this.CreateGraphics())
+                {
+                    TextRenderer.DrawText(g, text, this.Font, this.ClientRectangle, SystemColors.ControlText, flags);
+                }
+            }
+        }
+    }
+}
