@@ -177,6 +177,7 @@ namespace csv2excel
                 this.ClientSize = progressBar1.Size;
                 this.groupBox1.Visible = false;
                 this.label1.Visible = false;
+                this.Hide();
                 this.Show();
 
                 fileCount = 1;
@@ -531,7 +532,7 @@ namespace csv2excel
 
         private void LogFileOpenButton_Click(object sender, EventArgs e)
         {
-            System.Diagnostics.Process.Start("NOTEPAD.EXE", logFileName);
+            System.Diagnostics.Process.Start("NOTEPAD.EXE", "\"" + logFileName + "\"");
         }
 
         private void allstrCheckBox_CheckedChanged(object sender, EventArgs e)
