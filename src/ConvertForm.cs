@@ -177,6 +177,8 @@ namespace csv2excel
                 this.ClientSize = progressBar1.Size;
                 this.groupBox1.Visible = false;
                 this.label1.Visible = false;
+                // Mono maps a form only after its Load, and Show alone changes nothing while
+                // Load runs; hiding first lets Show put the window on screen now.
                 this.Hide();
                 this.Show();
 
