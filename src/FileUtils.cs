@@ -7,7 +7,7 @@ namespace csv2excel
     {
         /// <summary>
         /// Guesses the encoding of a sample of Japanese text: ISO-2022-JP, UTF-8, Shift_JIS or
-        /// EUC-JP. Plain ASCII and an empty sample read as UTF-8. Returns null when the bytes fit
+        /// EUC-JP. Plain ASCII and an empty sample read as UTF-8, and so does a BOM. Returns null when the bytes fit
         /// none of them, as binary data does. A multi-byte character cut at the end of the sample
         /// is accepted.
         /// </summary>
@@ -25,7 +25,6 @@ namespace csv2excel
                 if (b == 0x1B && i + 1 < bytes.Length && (bytes[i + 1] == '$' || bytes[i + 1] == '(')) hasEscape = true;
             }
             if (isAscii) return hasEscape ? Encoding.GetEncoding("iso-2022-jp") : new UTF8Encoding(false);
-            if (bytes.Length >= 3 && bytes[0] == 0xEF && bytes[1] == 0xBB && bytes[2] == 0xBF) return Encoding.UTF8;
             if (IsUtf8(bytes)) return new UTF8Encoding(false);
 
             // Both may fit, as EUC-JP kana also read as Shift_JIS half-width katakana; the one

@@ -24,7 +24,8 @@ namespace csv2excel
         {
             if (!File.Exists(fileName)) return "";
             List<string> lines = new List<string>(File.ReadAllLines(fileName, enc));
-            int i = FindKey(lines, section, key);
+            int end;
+            int i = FindKey(lines, section, key, out end);
             if (i < 0) return "";
             return lines[i].Substring(lines[i].IndexOf('=') + 1).Trim();
         }
@@ -35,22 +36,23 @@ namespace csv2excel
         {
             List<string> lines = new List<string>();
             if (File.Exists(fileName)) lines.AddRange(File.ReadAllLines(fileName, enc));
-            int i = FindKey(lines, section, key);
+            int end;
+            int i = FindKey(lines, section, key, out end);
             if (i >= 0) lines[i] = key + "=" + value;
-            else if (i == -1)
+            else if (end >= 0) lines.Insert(end, key + "=" + value);
+            else
             {
                 lines.Add("[" + section + "]");
                 lines.Add(key + "=" + value);
             }
-            else lines.Insert(-i - 2, key + "=" + value);
             File.WriteAllLines(fileName, lines.ToArray(), enc);
         }
 
-        // Returns the index of the key's line; -1 when the section is missing; or, when only the
-        // key is missing, -(n + 2) where n is the index just past the section's last entry.
-        static int FindKey(List<string> lines, string section, string key)
+        // Returns the index of the key's line, or -1. end is the index just past the section's last
+        // entry, or -1 when the section is missing.
+        static int FindKey(List<string> lines, string section, string key, out int end)
         {
-            int end = -1;
+            end = -1;
             bool inSection = false;
             for (int i = 0; i < lines.Count; i++)
             {
@@ -66,7 +68,7 @@ namespace csv2excel
                 if (eq >= 0 && String.Equals(line.Substring(0, eq).Trim(), key, StringComparison.OrdinalIgnoreCase)) return i;
                 if (line != "") end = i + 1;
             }
-            return (end < 0) ? -1 : -end - 2;
+            return -1;
         }
     }
 }
