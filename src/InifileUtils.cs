@@ -23,7 +23,7 @@ namespace csv2excel
         public string getValueString(string section, string key)
         {
             if (!File.Exists(fileName)) return "";
-            List<string> lines = new List<string>(File.ReadAllLines(fileName, enc));
+            string[] lines = File.ReadAllLines(fileName, enc);
             int end;
             int i = FindKey(lines, section, key, out end);
             if (i < 0) return "";
@@ -50,7 +50,7 @@ namespace csv2excel
 
         // Returns the index of the key's line, or -1. end is the index just past the section's last
         // entry, or -1 when the section is missing.
-        static int FindKey(List<string> lines, string section, string key, out int end)
+        static int FindKey(IList<string> lines, string section, string key, out int end)
         {
             end = -1;
             bool inSection = false;
