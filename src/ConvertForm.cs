@@ -190,10 +190,9 @@ namespace csv2excel
                     this.Refresh();
 
                     Encoding enc = GetEncoding(csvFileName);
-                    // Returning here ends the whole batch, not just this file. Later files are
-                    // skipped and the window stays open.
-                    if (enc == null) return;
-                    if (!AnalyzeCsvFile(csvFileName, enc)) return;
+                    // A file that cannot be read is skipped; the batch goes on with the next one.
+                    if (enc == null) { fileCount = fileCount + 1; continue; }
+                    if (!AnalyzeCsvFile(csvFileName, enc)) { fileCount = fileCount + 1; continue; }
                     progressBar1.Maximum = maxRecordCount;
                     progressBar1.Refresh();
                     CreateExcelFile(csvFileName, enc);
@@ -372,9 +371,8 @@ namespace csv2excel
                                 if (s == "") continue;
                                 if (isSpaceFlag)
                                 {
-                                    // ASCII spaces are trimmed first, then ideographic spaces,
-                                    // each in a single pass.
-                                    s = s.Trim(' ').Trim('　');
+                                    // ASCII and ideographic spaces are trimmed in any mix.
+                                    s = s.Trim(' ', '　');
                                 }
                                 decimal n;
                                 // Cells are 1-based, hence line + 1 and i + 1.

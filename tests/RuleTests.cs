@@ -58,7 +58,7 @@ namespace csv2excel.Tests
         }
 
         [Fact]
-        public void EmptyOrUnreadableFileIsLoggedAndEndsTheBatch()
+        public void EmptyOrUnreadableFileIsLoggedAndSkipped()
         {
             string good = Write("good.csv", "a\r\n1\r\n", Encoding.ASCII);
             string empty = Write("empty.csv", "", Encoding.ASCII);
@@ -67,10 +67,11 @@ namespace csv2excel.Tests
             foreach (var bad in new[] { Tuple.Create(empty, "[Warning]ファイルサイズが0バイトです"), Tuple.Create(binary, "[Warning]ファイルの文字コードが不明です") })
             {
                 ConvertForm form = new ConvertForm(new[] { bad.Item1, good });
-                // The window stays open; its first close request is taken as a stop request.
-                Run(form, () => { form.Close(); form.Close(); });
+                // The next file is converted and the window closes by itself.
+                Run(form);
                 Assert.Contains(bad.Item2, File.ReadAllText(SettingsFile(".log"), ShiftJis));
-                Assert.False(File.Exists(Path.Combine(Dir, "good.xlsx")));
+                Assert.True(File.Exists(Path.Combine(Dir, "good.xlsx")));
+                File.Delete(Path.Combine(Dir, "good.xlsx"));
             }
         }
 
