@@ -191,8 +191,7 @@ namespace csv2excel
 
                     Encoding enc = GetEncoding(csvFileName);
                     // A file that cannot be read is skipped; the batch goes on with the next one.
-                    if (enc == null) { fileCount = fileCount + 1; continue; }
-                    if (!AnalyzeCsvFile(csvFileName, enc)) { fileCount = fileCount + 1; continue; }
+                    if (enc == null || !AnalyzeCsvFile(csvFileName, enc)) { fileCount = fileCount + 1; continue; }
                     progressBar1.Maximum = maxRecordCount;
                     progressBar1.Refresh();
                     CreateExcelFile(csvFileName, enc);
