@@ -53,10 +53,10 @@ namespace csv2excel
 
             // Only the exact value "1" turns an option on, so a missing or malformed entry leaves
             // it off.
-            isAllStrFlag = (ini.getValueString(iniSectionName, "AllStrFlg") == "1") ? true : false;
-            isFreezeFlag = (ini.getValueString(iniSectionName, "WinFrameFlg") == "1") ? true : false;
-            isWidthFlag = (ini.getValueString(iniSectionName, "ColumnWideFlg") == "1") ? true : false;
-            isSpaceFlag = (ini.getValueString(iniSectionName, "SpaceDelFlg") == "1") ? true : false;
+            isAllStrFlag = ini.getValueString(iniSectionName, "AllStrFlg") == "1";
+            isFreezeFlag = ini.getValueString(iniSectionName, "WinFrameFlg") == "1";
+            isWidthFlag = ini.getValueString(iniSectionName, "ColumnWideFlg") == "1";
+            isSpaceFlag = ini.getValueString(iniSectionName, "SpaceDelFlg") == "1";
             string s = ini.getValueString(iniSectionName, "ColumnList");
             // Column names are stored comma-joined, so a name cannot contain a comma. An empty
             // setting yields one "" entry, which later checks skip.
@@ -74,16 +74,16 @@ namespace csv2excel
                     // means the current folder. Other arguments are taken as single paths.
                     if (arg.Contains("*") || arg.Contains("?"))
                     {
-                        string Directory = Path.GetDirectoryName(arg);
-                        string FileName = Path.GetFileName(arg);
-                        if (Directory == "") Directory = System.IO.Directory.GetCurrentDirectory();
-                        Directory = Path.GetFullPath(Directory);
-                        if (!System.IO.Directory.Exists(Directory))
+                        string folder = Path.GetDirectoryName(arg);
+                        string pattern = Path.GetFileName(arg);
+                        if (folder == "") folder = Directory.GetCurrentDirectory();
+                        folder = Path.GetFullPath(folder);
+                        if (!Directory.Exists(folder))
                         {
-                            OutputLogMessage("[Warning]フォルダが存在しません:" + Directory);
+                            OutputLogMessage("[Warning]フォルダが存在しません:" + folder);
                             continue;
                         }
-                        var fileEntries = System.IO.Directory.GetFiles(Directory, FileName);
+                        var fileEntries = Directory.GetFiles(folder, pattern);
                         foreach (var filename in fileEntries)
                         {
                             if (CheckCsvFile(filename) != "") csvFileList.Add(filename);
