@@ -125,8 +125,7 @@ namespace csv2excel
             string ext = Path.GetExtension(wfile);
             // The extension test is case-sensitive, so ".XLSX" is not excluded.
             if (ext == ".xls" || ext == ".xlsx" || ext == ".exe") return "";
-            string file = "";
-            file = Path.GetFullPath(wfile);
+            string file = Path.GetFullPath(wfile);
             if (!File.Exists(file))
             {
                 OutputLogMessage("[Warning]ファイルが存在しません:" + file);
@@ -221,7 +220,7 @@ namespace csv2excel
             FileStream fs = new FileStream(csvFileName, FileMode.Open, FileAccess.Read);
             int size = 1024;
             // Encoding is guessed from at most the first 1024 bytes.
-            if (fs.Length < 1024) size = (int)fs.Length;
+            if (fs.Length < size) size = (int)fs.Length;
             byte[] bytes = new byte[size];
             fs.Read(bytes, 0, size);
             fs.Close();
@@ -284,8 +283,7 @@ namespace csv2excel
             if (line1.Split(',').Length + line2.Split(',').Length < line1.Split('\t').Length + line2.Split('\t').Length) delimiter = '\t';
             else delimiter = ',';
 
-            String[] s = new String[0];
-            s = line1.Split(delimiter);
+            String[] s = line1.Split(delimiter);
             // Types come from the header record only. "@" forces text, "g" allows numbers. A
             // column is text if its header contains any listed name as a substring.
             columnTypes = new String[s.Length];
@@ -320,10 +318,9 @@ namespace csv2excel
             FileInfo excelFile = new FileInfo(excelFileName);
             using (OfficeOpenXml.ExcelPackage pack = new OfficeOpenXml.ExcelPackage(excelFile))
             {
-                OfficeOpenXml.ExcelWorksheet sheet = null;
                 // Excel limits sheet names to 31 characters.
                 if (sheetName.Length > 31) sheetName = sheetName.Substring(0, 31);
-                sheet = pack.Workbook.Worksheets.Add(sheetName);
+                OfficeOpenXml.ExcelWorksheet sheet = pack.Workbook.Worksheets.Add(sheetName);
                 using (StreamReader sr = new StreamReader(csvFileName, enc))
                 {
                     OutputLogMessage("CSVファイル変換中...");
@@ -497,7 +494,6 @@ namespace csv2excel
             isSpaceFlag = spaceCheckBox.Checked;
             isFolderFlag = folderCheckBox.Checked;
             isAllStrFlag = allstrCheckBox.Checked;
-            columnNames = null;
             List<String> list = new List<string>();
             foreach (var item in columnListBox.Items)
                 list.Add(item.ToString());
