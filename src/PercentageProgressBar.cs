@@ -18,8 +18,8 @@ namespace csv2excel
             {
                 // Percentage of the current range. Example: Value 50 in 0..200 gives 25%.
                 // An empty range (Maximum equal to Minimum) shows 0%.
-                double dtaValue = (this.Maximum == this.Minimum) ? 0 : (double)(this.Value - this.Minimum) / (double)(this.Maximum - this.Minimum);
-                string text = string.Format("{0}%", (int)(dtaValue * 100));
+                double fraction = (this.Maximum == this.Minimum) ? 0 : (double)(this.Value - this.Minimum) / (this.Maximum - this.Minimum);
+                string text = string.Format("{0}%", (int)(fraction * 100));
                 TextFormatFlags flags = TextFormatFlags.HorizontalCenter | TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter;
 
                 using (Graphics g = this.CreateGraphics())
