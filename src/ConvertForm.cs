@@ -236,8 +236,8 @@ namespace csv2excel
 
         bool AnalyzeCsvFile(string csvFileName, Encoding enc)
         {
-            string line1 = "";
-            string line2 = "";
+            string firstRecord = "";
+            string lastRecord = "";
 
             OutputLogMessage("CSVファイル分析開始");
             using (StreamReader sr = new StreamReader(csvFileName, enc))
@@ -250,22 +250,22 @@ namespace csv2excel
                         OutputLogMessage("[Warning]ファイルサイズが0バイトです");
                         return false;
                     }
-                    line1 = sr.ReadLine();
+                    firstRecord = sr.ReadLine();
                     // An odd number of quotes means a quoted field runs onto the next line, so
                     // lines are joined until the count is even. maxRecordCount therefore counts
                     // records, not physical lines, and CreateExcelFile must join lines the same
                     // way.
-                    while (MyExtensions.CharCount(line1, '"') % 2 == 1 && !sr.EndOfStream)
+                    while (MyExtensions.CharCount(firstRecord, '"') % 2 == 1 && !sr.EndOfStream)
                     {
-                        line1 += "\n" + sr.ReadLine();
+                        firstRecord += "\n" + sr.ReadLine();
                     }
                     maxRecordCount = 1;
                     while (!sr.EndOfStream)
                     {
-                        line2 = sr.ReadLine();
-                        while (MyExtensions.CharCount(line2, '"') % 2 == 1 && !sr.EndOfStream)
+                        lastRecord = sr.ReadLine();
+                        while (MyExtensions.CharCount(lastRecord, '"') % 2 == 1 && !sr.EndOfStream)
                         {
-                            line2 += "\n" + sr.ReadLine();
+                            lastRecord += "\n" + sr.ReadLine();
                         }
                         maxRecordCount++;
                     }
@@ -278,16 +278,16 @@ namespace csv2excel
             }
             // The delimiter is whichever splits the first and last records into more pieces, and a
             // tie goes to comma. Example: "a,b,c" and "1,2,3" give 3+3 comma pieces against 1+1
-            // tab pieces, so comma wins. With a single record line2 is "", which adds 1 to each
+            // tab pieces, so comma wins. With a single record lastRecord is "", which adds 1 to each
             // side.
-            if (line1.Split(',').Length + line2.Split(',').Length < line1.Split('\t').Length + line2.Split('\t').Length) delimiter = '\t';
+            if (firstRecord.Split(',').Length + lastRecord.Split(',').Length < firstRecord.Split('\t').Length + lastRecord.Split('\t').Length) delimiter = '\t';
             else delimiter = ',';
 
-            String[] s = line1.Split(delimiter);
+            String[] headers = firstRecord.Split(delimiter);
             // Types come from the header record only. "@" forces text, "g" allows numbers. A
             // column is text if its header contains any listed name as a substring.
-            columnTypes = new String[s.Length];
-            for (int i = 0; i < s.Length; i++)
+            columnTypes = new String[headers.Length];
+            for (int i = 0; i < headers.Length; i++)
             {
                 if (isAllStrFlag) columnTypes[i] = "@";
                 else
@@ -295,7 +295,7 @@ namespace csv2excel
                     columnTypes[i] = "g";
                     foreach (string item in columnNames)
                     {
-                        if (item != "" && s[i].Contains(item))
+                        if (item != "" && headers[i].Contains(item))
                         {
                             columnTypes[i] = "@";
                             break;
@@ -328,23 +328,23 @@ namespace csv2excel
                     // record below. A field is either quoted, with "" standing for a quote, or
                     // runs up to the next delimiter. Only the comma pattern drops whitespace
                     // around a field.
-                    Regex r1 = new Regex("\\s*(\"(?:[^\"]|\"\")*\"|[^,]*)\\s*,");
-                    Regex r2 = new Regex("(\"(?:[^\"]|\"\")*\"|[^\t]*)\t");
+                    Regex commaPattern = new Regex("\\s*(\"(?:[^\"]|\"\")*\"|[^,]*)\\s*,");
+                    Regex tabPattern = new Regex("(\"(?:[^\"]|\"\")*\"|[^\t]*)\t");
                     int currentPercentage = 0;
                     // Reads exactly the number of records counted by AnalyzeCsvFile.
                     for (int line = 0; line < maxRecordCount; line++)
                     {
                         try
                         {
-                            string a = sr.ReadLine();
-                            while (MyExtensions.CharCount(a, '"') % 2 == 1 && !sr.EndOfStream)
+                            string record = sr.ReadLine();
+                            while (MyExtensions.CharCount(record, '"') % 2 == 1 && !sr.EndOfStream)
                             {
-                                a += "\n" + sr.ReadLine();
+                                record += "\n" + sr.ReadLine();
                             }
-                            a += delimiter;
+                            record += delimiter;
 
                             ArrayList list = new ArrayList();
-                            Match m = (delimiter == ',') ? r1.Match(a) : r2.Match(a);
+                            Match m = (delimiter == ',') ? commaPattern.Match(record) : tabPattern.Match(record);
                             for (; m.Success; m = m.NextMatch())
                             {
                                 string v = m.Groups[1].Value;
